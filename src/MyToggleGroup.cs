@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class MyToggleGroup:MonoBehaviour
+{
+  public MyToggle[] myToggleArray;
+
+  //查找开关状态为ison为true的对象
+    public MyToggle GetIsOnToggle()
+    {
+        for (int i = 0; i < myToggleArray.Length; i++)
+        {
+            if (myToggleArray[i].IsOn == true)
+            {
+                return myToggleArray[i];
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Turning mt off turns every other toggle on; with more than two toggles all the rest become
+    /// on at once.
+    /// </summary>
+    public void CancelToggle(MyToggle mt)
+    {
+        for (int i = 0; i < myToggleArray.Length; i++)
+        {
+            if (myToggleArray[i] != mt)
+            {
+                // The checks stop recursion: a toggle already in the target state is not set
+                // again, so the setter callbacks end.
+                if (myToggleArray[i].IsOn == false)
+                    myToggleArray[i].IsOn = true;
+            }
+        }
+    }
+
+    public void SelectToggle(MyToggle mt)
+    {
+        for (int i = 0; i < myToggleArray.Length; i++)
+        {
+            if (myToggleArray[i] != mt)
+            {
+                if (myToggleArray[i].IsOn == true)
+                    myToggleArray[i].IsOn = false;
+            }
+        }
+    }
+}
