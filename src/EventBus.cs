@@ -26,9 +26,8 @@ public class EventBus {
     {
         if (_map.ContainsKey(eventName))
         {
-            // Adding or removing listeners for this same event from inside a handler changes the
-            // list during ForEach, which throws.
-            _map[eventName].ForEach(x =>
+            // Dispatches over a copy, so a handler may add or remove listeners of this same event.
+            new List<Action<object>>(_map[eventName]).ForEach(x =>
             {
                 if (x != null)
                 {

@@ -8,13 +8,16 @@ public class MyToggle : MonoBehaviour
     public Button btn;
     public bool isOn;
     public Image tickImage;
-    private string key;
+    // The key comes from the instance ID, which Unity does not keep across sessions, so a
+    // stored value is found only for the same object instance. It is read on use, so IsOn set
+    // before Start is stored under the same key that Start reads.
+    private string key
+    {
+        get { return gameObject.GetInstanceID().ToString() + "isOn"; }
+    }
     void Start()
     {
 
-        // The key comes from the instance ID, which Unity does not keep across sessions, so a
-        // stored value is found only for the same object instance.
-        key = gameObject.GetInstanceID().ToString() + "isOn";
         //赋值
         if (!PlayerPrefs.HasKey(key))
         {

@@ -51,6 +51,7 @@ public class RedEnvelopeUI : MonoBehaviour
 
     private void OnClickOpenREBtn()
     {
+        GameMain.GetInstance().OpenRedEnvelope();
     }
     /// <summary>
     /// Public so the open can be triggered from outside once the open button's result is known.
