@@ -267,13 +267,14 @@ public class GameMain : MonoBehaviour
         accelerateSunRedDot.SetActive(canRipeNow);
         cutGrassRedDot.SetActive(GetGrassCount() > 0);
 
+        //引导结束后关闭引导界面
+        GameCtrl.GetInstance().helpUI.gameObject.SetActive(!isHelpOver);
         if (!isHelpStarted)
         {
             isHelpStarted = true;
             GameCtrl.GetInstance().SetLoadingProgress(1f);
             GameCtrl.GetInstance().CloseLoadingUI();
             HelpUI helpUI = GameCtrl.GetInstance().helpUI;
-            helpUI.gameObject.SetActive(true);
             helpUI.Init();
             helpUI.CloseShieldBg();
             helpUI.SetHelpData(configJo);

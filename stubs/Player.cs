@@ -21,7 +21,7 @@ public static class Player
     /// <summary>
     /// Scene table (DESIGN.md "The scene", rule 4): what the scene held that rules 1-3 cannot give.
     /// Key: a path under the root, or Type.field. Value: "Type" it carries; "N [Type]" N children
-    /// (each carrying Type) or an array of N; "=a.b.0" the component's own field path.
+    /// (each carrying Type) or an array of N; "=a.b.0" the component's own field path (or a child's name).
     /// </summary>
     static readonly Dictionary<string, string> scene = new Dictionary<string, string>
     {
@@ -37,6 +37,7 @@ public static class Player
         ["MyToggleGroup.myToggleArray"] = "2",                            // MyToggleGroup.cs: a two-way switch
         ["AppleCollectUI.sellToggle"] = "=toggleGroup.myToggleArray.0",   // AppleCollectUI.cs:191 the group's toggles
         ["AppleCollectUI.caskToggle"] = "=toggleGroup.myToggleArray.1",   // AppleCollectUI.cs:196
+        ["AccelerateSunUI.ripeNowPalyerImage"] = "=ripeNowBtn.playImage",  // AccelerateSunUI.cs:282 the play icon is the button's child
         ["ToastUI.toast"] = "=gameObject",                                // ToastUI.cs:65 the toast closes itself
         ["ContentCashLow.objCashPad"] = "PadCashLow",                     // ContentCashLow.cs:82 the coin tiers
         ["ContentCashHigh.objCashPad"] = "PadCashHigh",                   // ContentCashHigh.cs:81 the check-in tiers
