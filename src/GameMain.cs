@@ -146,9 +146,14 @@ public class GameMain : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// 刷新所有UI：首页，以及任务和提现的数据
+    /// </summary>
     private void OnRefreshAllUI(object data)
     {
         RefreshAllUI(data as JSONObject);
+        EventBus.GetInstance().Emit(EventDef.REFRESH_TASK_DATA, null);
+        EventBus.GetInstance().Emit(EventDef.REFRESH_CASH_DATA, null);
     }
 
     /// <summary>

@@ -65,6 +65,8 @@ public class TaskTests : GameTest
         Assert.Equal("", Player.Show("mainCanvas/ReceiveUI"));
         Assert.Equal("x 200", Player.Text("mainCanvas/ReceiveCompleteUI/textReceiveNum"));
         Assert.Equal(2, Host("game/info").Length);
+        // the list is loaded again after the claim
+        Assert.Equal(2, Host("task/list").Length);
         Player.Tap("mainCanvas/ReceiveCompleteUI/btnClose");
         Assert.Single(Host("showInsterAd task_harvest"));
     }
