@@ -20,8 +20,26 @@ public class CashRecordUI : MonoBehaviour
     private void Start()
     {
         btnClose.onClick.AddListener(() => {
-            GameCtrl.GetInstance().CloseCashRecordUI();
+            Close();
         });
+    }
+
+    /// <summary>
+    /// The window's own close, route and row type; GoldRecordUI pages the coin history the same way.
+    /// </summary>
+    protected virtual void Close()
+    {
+        GameCtrl.GetInstance().CloseCashRecordUI();
+    }
+
+    protected virtual string Route
+    {
+        get { return "pay/history"; }
+    }
+
+    protected virtual void InitRow(Transform row, JSONObject itemData)
+    {
+        row.GetComponent<CashRecordItem>().Init(itemData);
     }
 
     private void OnEnable()
@@ -39,7 +57,7 @@ public class CashRecordUI : MonoBehaviour
         Debug.Log("LoadCashRecord, page: " + page);
         var reqBody = new JSONObject();
         reqBody.AddField("page", page);
-        RequestUtils.Request("pay/history", reqBody,
+        RequestUtils.Request(Route, reqBody,
         (JSONObject res) => {
             if (res != null && !res.IsNull) {
                 RenderCashRecordItems(res, page);
@@ -79,7 +97,7 @@ public class CashRecordUI : MonoBehaviour
         }
         // 赋值
         for (var i = 0; i < items.Count; i++) {
-            svRecordList.content.transform.GetChild((int)(_itemCount+i)).GetComponent<CashRecordItem>().Init(items[i]);
+            InitRow(svRecordList.content.transform.GetChild((int)(_itemCount+i)), items[i]);
         }
         _itemCount += items.Count;
 

@@ -29,6 +29,7 @@ public static class Player
         ["CashUI.objCashLow"] = "ContentCashLow",                         // ContentCashLow.cs: the coin tier page
         ["CashUI.objCashHigh"] = "ContentCashHigh",                       // ContentCashHigh.cs: the check-in tier page
         ["CashRecordUI.prefabRecordItem"] = "CashRecordItem",             // CashRecordUI.cs:82
+        ["GoldRecordUI.prefabRecordItem"] = "GoldRecordItem",             // GoldRecordUI.cs:21
         ["InviteRecordUI.prefabRecordItem"] = "InviteRecordItem",         // InviteRecordUI.cs:88
         ["PadSignIn.objSignInList"] = "7 SignInItem",                     // PadSignIn.cs:17 a week of slots
         ["DetailsPad.objFrendsInfoPad"] = "6 FrendsInfo",                 // DetailsPad.cs:26 friend slots
