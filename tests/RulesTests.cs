@@ -48,7 +48,7 @@ public class RulesTests
     [InlineData("-3", true)]
     [InlineData("1a", false)]
     [InlineData("", false)]
-    public void IsNumber(string s, bool expected)
+    public void IsNumberTakesOnlyNumericText(string s, bool expected)
     {
         Assert.Equal(expected, Constant.IsNumber(s));
     }
