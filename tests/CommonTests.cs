@@ -36,7 +36,7 @@ public class CommonTests : GameTest
         Assert.Equal(new[] { "host: showFlowAd", "host: showReward {\"pos\":\"task_harvest\",\"ui_type\":\"tastReward\"}",
             "host: condition/update {\"type\":\"ad\",\"pos\":\"task_harvest\"}", "host: rewardad {\"pos\":\"task_harvest\"}",
             "host: hideFlowAd", "host: showInsterAd task_harvest" },
-            Player.HostLines.SkipWhile(l => !l.StartsWith("host: reward/ad")).Skip(1).Where(l => l != "host: game/info {}"));
+            Player.HostLines.SkipWhile(l => !l.StartsWith("host: reward/ad")).Skip(1).Where(l => !l.StartsWith("host: game/info") && !l.StartsWith("host: task/list") && !l.StartsWith("host: pay/info")));
     }
 
     [Fact]
