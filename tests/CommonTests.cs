@@ -23,20 +23,18 @@ public class CommonTests : GameTest
     }
 
     [Fact]
-    public void ClaimPlaysTheVideoThenTheInterstitial()
+    public void CollectWithTheAdShowsFeedVideoAndInterstitial()
     {
         StartGame();
-        Player.Call("GameCtrl.OpenTaskUI");
+        Player.Wait(14);
+        Assert.Null(Player.Tap("sunHeap0"));
         Player.Wait(1);
-        Assert.Null(Player.Tap("mainCanvas/MainUIGroup/TaskUI/objTaskList/TaskItem(Clone)#1/btnReceive"));
-        Player.Wait(1);
-        Assert.Null(Player.Tap("mainCanvas/ReceiveUI/btnReceiveAd"));
-        Player.Wait(1);
-        Assert.Null(Player.Tap("mainCanvas/ReceiveCompleteUI/btnClose"));
-        Assert.Equal(new[] { "host: showFlowAd", "host: showReward {\"pos\":\"task_harvest\",\"ui_type\":\"tastReward\"}",
-            "host: condition/update {\"type\":\"ad\",\"pos\":\"task_harvest\"}", "host: rewardad {\"pos\":\"task_harvest\"}",
-            "host: hideFlowAd", "host: showInsterAd task_harvest" },
-            Player.HostLines.SkipWhile(l => !l.StartsWith("host: reward/ad")).Skip(1).Where(l => !l.StartsWith("host: game/info") && !l.StartsWith("host: task/list") && !l.StartsWith("host: pay/info")));
+        Assert.Null(Player.Tap("mainCanvas/CollectUI/btnRewardAd"));
+        Player.Wait(4);
+        Assert.Equal(new[] { "host: showFlowAd", "host: showReward {\"pos\":\"sun_collect\",\"ui_type\":\"BigSunshine\"}",
+            "host: condition/update {\"type\":\"ad\",\"pos\":\"sun_collect\"}", "host: game/sun/collect {\"pos\":\"sun_collect\",\"count\":30,\"is_ad\":true}",
+            "host: hideFlowAd", "host: showInsterAd sun_collect" },
+            Player.HostLines.SkipWhile(l => !l.StartsWith("host: game/sun/collect/info")).Skip(1).Where(l => !l.StartsWith("host: game/info")));
     }
 
     [Fact]

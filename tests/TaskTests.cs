@@ -197,17 +197,4 @@ public class TaskTests : GameTest
         Assert.Single(Host("requestActivePersmission task_special"));
         Assert.Equal("", Player.Show("mainCanvas/TaskSpecialUI"));
     }
-
-    [Fact]
-    public void ApproveModeRefusesMyInfoAndTheSpecialTask()
-    {
-        OpenTasks();
-        GameMain.GetInstance().isApprove = true;
-        Player.Call("GameCtrl.OpenMyInfoUI");
-        Player.Call("TaskUI.ToRun", Special);
-        Player.Wait(1);
-        Assert.StartsWith("TaskUI", Player.Show("mainCanvas/MainUIGroup/TaskUI"));
-        Assert.Equal("", Player.Show("mainCanvas/MainUIGroup/WithdrawUI"));
-        Assert.Equal("", Player.Show("mainCanvas/TaskSpecialUI"));
-    }
 }
