@@ -253,12 +253,9 @@ public class GameMain : MonoBehaviour
         sunLauncher.StartContinuaCreateSunshine(slp);
         waterLauncher.StartContinuaCreateWater(JsonUtility.FromJson<WaterLauncher.WaterLauncherParams>(allStr));
 
-        //立即成熟接口不返回的参数
-        AccelerateSunUI.AccelerateSunUIParams ap = AccelerateSunUI.GetParamsInstance();
-        ap.fruit_grow_time = gameData.config.fruit_grow_time;
-        ap.fruit_mature_interval = configJo["fruit_mature_interval"].ToFloat();
-        ap.fruit_mature_day_free_times = configJo["fruit_mature_day_free_times"].ToFloat();
-        ap.fruit_accelerate_duration = configJo["fruit_accelerate_duration"].i;
+        //加速面板的参数，它也决定加速按钮的红点
+        GameCtrl.GetInstance().accelerateSunUI.GetComponent<AccelerateSunUI>().Init(
+            JsonUtility.FromJson<AccelerateSunUI.AccelerateSunUIParams>(allStr));
 
         CaskUI.CaskUIParams cp = CaskUI.GetParamsInstance();
         cp.cask_count = game["beg_count"].ToFloat();
@@ -266,10 +263,6 @@ public class GameMain : MonoBehaviour
         cp.fruit_price = game["fruit_price"].ToFloat();
         GameCtrl.GetInstance().caskUI.GetComponent<CaskUI>().Init(cp);
 
-        bool canRipeNow = game["sun_pool"].ToFloat() >= configJo["fruit_mature_sun_count"].ToFloat()
-            && game["fruit_mature_used_times"].ToFloat() < configJo["fruit_mature_day_times"].ToFloat()
-            && game["fruit_mature_left_time"].ToFloat() <= 0;
-        accelerateSunRedDot.SetActive(canRipeNow);
         cutGrassRedDot.SetActive(GetGrassCount() > 0);
 
         //引导结束后关闭引导界面
