@@ -102,11 +102,6 @@ namespace UnityEngine
     /// <summary>Silent.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool loop;
-        public float volume = 1;
-        public void Play() { }
-        public void Stop() { }
         public void PlayOneShot(AudioClip clip) { }
     }
 
