@@ -1,10 +1,6 @@
 /// <summary>
-/// A withdrawal tier row as its pad uses it: read its tier, select the row with a tier id, or
-/// clear the selection.
+/// A withdrawal tier row (ClockInCashItem); its pad calls the row itself, nothing through this.
 /// </summary>
 public interface ICashItem
 {
-    CashItemInfo GetData();
-    void MaybeSelect(int id);
-    void UnSelect();
 }

@@ -19,7 +19,7 @@ using UnityEngine.UI;
 public static class Player
 {
     /// <summary>
-    /// Scene table (DESIGN.md "The scene", rule 4): what the scene held that rules 1-3 cannot give.
+    /// Scene table (scene rule 4, stubs/UnityEngine/Engine.cs): what the scene held that rules 1-3 cannot give.
     /// Key: a path under the root, or Type.field. Value: "Type" it carries; "N [Type]" N children
     /// (each carrying Type) or an array of N; "=a.b.0" the component's own field path (or a child's name).
     /// </summary>

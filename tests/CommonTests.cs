@@ -91,14 +91,4 @@ public class CommonTests : GameTest
         Player.Call("GameCtrl.ClosePrivacyPolicyUI");
         Assert.False(ctrl.HasOpenSomeUI());
     }
-
-    [Fact]
-    public void ServerErrorCodeShowsItsMessage()
-    {
-        StartGame();
-        Player.Reply("game/info", "{\"code\":20513,\"msg\":\"x\",\"data\":{}}");
-        Assert.Null(Player.Call("GameMain.LoadTreeData"));
-        Player.Wait(0.1f);
-        Assert.Equal("请先登录微信", Player.Text("mainCanvas/ToastUI(Clone)/textContent"));
-    }
 }

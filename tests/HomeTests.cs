@@ -337,6 +337,7 @@ public class HomeTests : GameTest
     [Theory]
     [InlineData("{\"code\":20513,\"msg\":\"\",\"data\":{}}", "请先登录微信")]
     [InlineData("{\"error\":\"网络超时\"}", "网络超时")]
+    [InlineData("{\"code\":40001,\"msg\":\"活动已结束\",\"data\":null}", "活动已结束")]
     public void TreeDataErrorShowsTheMessage(string reply, string message)
     {
         StartGame();
