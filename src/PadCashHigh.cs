@@ -55,7 +55,8 @@ public class PadCashHigh : MonoBehaviour, IOnClickCashItem
 
     /// <summary>
     /// The rows are built anew each time. The selected tier stays when the new data still offers
-    /// it open, else the first open tier is selected.
+    /// it open, else the first open tier is selected; with none open the first tier is, so that
+    /// the server's refusal shows on withdrawal.
     /// </summary>
     private void OnRenderCashPad(object param)
     {
@@ -65,7 +66,7 @@ public class PadCashHigh : MonoBehaviour, IOnClickCashItem
         }
         _items.Clear();
 
-        CashItemInfo selected = null;
+        CashItemInfo selected = null, first = null;
         foreach (JSONObject tier in GetTiers(cashData).list) {
             // {"id":1,"title":"新人提现","cash_mode":"open","clock_count":0,"money":"4.00"}
             CashItemInfo info = new CashItemInfo {
@@ -79,11 +80,12 @@ public class PadCashHigh : MonoBehaviour, IOnClickCashItem
             ClockInCashItem item = Instantiate(prefabCashItem, transform);
             InitItem(item, info);
             _items.Add(item);
+            first = first ?? info;
             if (!info.disabled && (selected == null || (_selectedInfo != null && info.id == _selectedInfo.id))) {
                 selected = info;
             }
         }
-        Select(selected);
+        Select(selected ?? first);
     }
 
     /// <summary>

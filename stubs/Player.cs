@@ -42,6 +42,9 @@ public static class Player
         ["ToastUI.toast"] = "=gameObject",                                // ToastUI.cs:65 the toast closes itself
         ["ContentCashLow.objCashPad"] = "PadCashLow",                     // ContentCashLow.cs:82 the coin tiers
         ["ContentCashHigh.objCashPad"] = "PadCashHigh",                   // ContentCashHigh.cs:81 the check-in tiers
+        ["ContentCashLow.objUserInfoPad"] = "PadUserInfo",                // ContentCashLow.cs:49-51 the coins, cash and rate
+        ["ContentCashHigh.objUserInfoPad"] = "PadUserInfo",               // ContentCashHigh.cs:57 the cash
+        ["ContentCashHigh.objClockInPad"] = "PadClockIn",                 // ContentCashHigh.cs:58 the check-in days
         ["TabHead.btnTabs"] = "2",                                        // DetailsPad.cs:78-86 two friend levels
     };
 

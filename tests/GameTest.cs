@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -22,6 +23,14 @@ public abstract class GameTest
         }
         Player.Load(Replies);
         Player.Wait(1);
+    }
+
+    /// <summary>From now on the server answers key with the sample reply changed by change.</summary>
+    protected static void ReplyWith(string key, Action<JToken> change)
+    {
+        JToken reply = JObject.Parse(File.ReadAllText(Replies))[key];
+        change(reply);
+        Player.Reply(key, reply.ToString());
     }
 
     /// <summary>The host lines since Load whose name starts with prefix.</summary>

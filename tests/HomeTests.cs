@@ -6,14 +6,6 @@ using Xunit;
 
 public class HomeTests : GameTest
 {
-    /// <summary>From now on the server answers key with the sample reply changed by change.</summary>
-    static void ReplyWith(string key, Action<JToken> change)
-    {
-        JToken reply = JObject.Parse(File.ReadAllText(Replies))[key];
-        change(reply);
-        Player.Reply(key, reply.ToString());
-    }
-
     /// <summary>The object at path is on the screen.</summary>
     static bool Active(string path)
     {

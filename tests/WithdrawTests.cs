@@ -1,3 +1,5 @@
+using System;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>Jobs 24-31: the withdraw page, both histories, settings, agreement, cancel account and login.</summary>
@@ -8,9 +10,10 @@ public class WithdrawTests : GameTest
     const string High = Page + "objCashHigh/";
     const string Toast = "mainCanvas/ToastUI(Clone)/textContent";
 
-    static void OpenWithdraw()
+    static void OpenWithdraw(Action<JToken> payInfo = null)
     {
         StartGame();
+        if (payInfo != null) ReplyWith("pay/info", payInfo);
         Player.Call("GameCtrl.OpenMyInfoUI");
         Player.Wait(1);
     }
@@ -18,7 +21,10 @@ public class WithdrawTests : GameTest
     [Fact]
     public void WithdrawCoinTier()
     {
-        OpenWithdraw();
+        OpenWithdraw(r => { r["data"]["exchange_rate"] = 3000; r["data"]["my"]["amount"] = 25000 / 3000f; });
+        Assert.Equal("25000", Player.Text(Low + "objUserInfoPad/textCoin"));
+        Assert.Equal("8.33元", Player.Text(Low + "objUserInfoPad/textMoney"));
+        Assert.Equal("3000", Player.Text(Low + "objUserInfoPad/textExchangeRate"));
         Assert.Equal("小额提现", Player.Text(Low + "objCashPad/CashItem(Clone)#1/textTitle"));
         Player.Tap(Low + "objCashPad/CashItem(Clone)#1/btnCash");
         Assert.StartsWith("imgBgSelected", Player.Show(Low + "objCashPad/CashItem(Clone)#1/imgBgSelected"));
@@ -50,7 +56,8 @@ public class WithdrawTests : GameTest
     [Fact]
     public void WithdrawCheckInTier()
     {
-        OpenWithdraw();
+        OpenWithdraw(r => r["data"]["pay"]["clock_count"] = 5);
+        Assert.Equal("连续打卡5天", Player.Text(High + "objClockInPad/textClockInDays"));
         Assert.StartsWith("imgBgDisabled", Player.Show(High + "objCashPad/CashItem(Clone)#1/imgBgDisabled"));
         Player.Tap(High + "objCashPad/CashItem(Clone)#1/btnCash");
         Player.Tap(High + "btnCash");
@@ -62,11 +69,12 @@ public class WithdrawTests : GameTest
     [Fact]
     public void CheckInWithdrawServerErrors()
     {
-        OpenWithdraw();
-        Player.Reply("pay/start", "{\"code\":20001,\"msg\":\"今日已提现\",\"data\":{}}");
+        OpenWithdraw(r => r["data"]["pay"]["clock_count"] = 0);
+        Player.Reply("pay/start", "{\"code\":30002,\"msg\":\"打卡天数不足\",\"data\":{}}");
         Player.Tap(High + "btnCash");
         Player.Wait(1);
-        Assert.Equal("今日已提现", Player.Text(Toast));
+        Assert.Single(Host("pay/start {\"id\":11}"));
+        Assert.Equal("打卡天数不足", Player.Text(Toast));
         Player.Reply("pay/start", "{\"code\":20513,\"msg\":\"请先登录\",\"data\":{}}");
         Player.Tap(High + "btnCash");
         Player.Wait(1);
