@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
