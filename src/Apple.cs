@@ -202,6 +202,10 @@ public class Apple : Fruit
     /// </summary>
     public void StartGrow()
     {
+        if (isStopGrow)
+        {
+            RefreshTimeBar();
+        }
         isStopGrow = false;
     }
 

@@ -310,6 +310,7 @@ public class AppleCollectUI : MonoBehaviour
         }
         ,error=>
         {
+            GameCtrl.GetInstance().OpenToastUI(error, "操作失败");
          });
 
     }
@@ -336,6 +337,7 @@ public class AppleCollectUI : MonoBehaviour
             }
         }
        , error => {
+            GameCtrl.GetInstance().OpenToastUI(error, "操作失败");
        });
     }
 

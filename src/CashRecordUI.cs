@@ -12,6 +12,10 @@ public class CashRecordUI : MonoBehaviour
     public GameObject prefabRecordItem;
 
     private int _itemCount = 0;
+    /// <summary>
+    /// Counts the openings; pages answered for an earlier opening are dropped.
+    /// </summary>
+    private int _loadId = 0;
 
     /// <summary>
     /// The close listener is added once in Start, unlike the OnEnable/OnDisable pattern used
@@ -49,6 +53,7 @@ public class CashRecordUI : MonoBehaviour
         // Rows from earlier openings stay as children and are reused; _itemCount counts only rows
         // filled on this opening.
         _itemCount = 0;
+        _loadId++;
         LoadCashRecord(1);
     }
 
@@ -57,8 +62,10 @@ public class CashRecordUI : MonoBehaviour
         Debug.Log("LoadCashRecord, page: " + page);
         var reqBody = new JSONObject();
         reqBody.AddField("page", page);
+        int loadId = _loadId;
         RequestUtils.Request(Route, reqBody,
         (JSONObject res) => {
+            if (loadId != _loadId) return;
             if (res != null && !res.IsNull) {
                 RenderCashRecordItems(res, page);
                 if (res.Count > 0) {
@@ -71,6 +78,7 @@ public class CashRecordUI : MonoBehaviour
             }
         },
         (int errCode, string err) => {
+            if (loadId != _loadId) return;
             // A failed page ends the list like an empty one, leaving the rows loaded so far.
             RenderCashRecordItems(null, page);
         });

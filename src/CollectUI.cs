@@ -384,11 +384,12 @@ public class CollectUI : MonoBehaviour
         data.AddField("count", _uiParams.collectNum);
         data.AddField("is_ad", isRateReceive);
         Debug.Log("-----------DoReceive data " + data);
+        UIParams uiParams = _uiParams;
         // The popup closes only on success; on failure it stays open while the rest of the UI
         // refreshes.
         RequestUtils.Request(GetURLCollect(_uiParams.collectType), data, (JSONObject res) => {
             Debug.Log("DoReceive 领取成功 res " + res);
-            _uiParams._closeHandler(DoReceiveType.success, res, data);
+            uiParams._closeHandler(DoReceiveType.success, res, data);
             GameCtrl.GetInstance().CloseCollectUI();
         }, (int errorCode, string err) => {
             Debug.Log("DoReceive 领取失败：" + err);

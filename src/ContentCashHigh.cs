@@ -51,9 +51,8 @@ public class ContentCashHigh : MonoBehaviour
         // Waits until the end of the frame so the pads listening for the events below are enabled
         // and ready.
         yield return new WaitForEndOfFrame();
-        // Literal \n sequences from the server become line breaks; the two replaces together turn
-        // "\n" into "<br>" and then into a newline.
-        textCashDesc.text = jo["pay"]["desc"].str.Replace("\\n", "<br>").Replace("\\<br>", "\n");
+        // Literal \n sequences from the server become line breaks.
+        textCashDesc.text = jo["pay"]["desc"].str.Replace("\\n", "\n");
         EventBus.GetInstance().Emit(EventDef.RENDER_USER_MONEY, jo["my"]["amount"].f);
         EventBus.GetInstance().Emit(EventDef.RENDER_CLOCK_IN_INFO, jo["pay"]);
         EventBus.GetInstance().Emit(EventDef.RENDER_CASH_PAD, jo);

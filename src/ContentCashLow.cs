@@ -45,7 +45,7 @@ public class ContentCashLow : MonoBehaviour
         // Waits so that the pad listeners are set up before the render events go out.
         yield return new WaitForEndOfFrame();
 
-        textCashDesc.text = jo["desc"].str.Replace("\\n", "<br>").Replace("\\<br>", "\n");
+        textCashDesc.text = jo["desc"].str.Replace("\\n", "\n");
         EventBus.GetInstance().Emit(EventDef.RENDER_USER_COIN, (long)jo["gold"].i);
         EventBus.GetInstance().Emit(EventDef.RENDER_USER_MONEY, GetAmount(jo));
         EventBus.GetInstance().Emit(EventDef.RENDER_MONEY_EXCHANGE_RATE, (long)jo["exchange_rate"].i);

@@ -62,9 +62,9 @@ public class FlyBoxUI : MonoBehaviour
                 {
 
                     Debug.Log("【FlyBoxUI】 FlyBoxConf: parse success.");
-                    normalSpeedUp = flyBoxConf["normalSpeedUp"].f;
-                    normalSpeedDown = flyBoxConf["normalSpeedDown"].f;
-                    normalSpeedUpTime = flyBoxConf["normalSpeedUpTime"].f;
+                    if (flyBoxConf.HasField("normalSpeedUp")) normalSpeedUp = flyBoxConf["normalSpeedUp"].f;
+                    if (flyBoxConf.HasField("normalSpeedDown")) normalSpeedDown = flyBoxConf["normalSpeedDown"].f;
+                    if (flyBoxConf.HasField("normalSpeedUpTime")) normalSpeedUpTime = flyBoxConf["normalSpeedUpTime"].f;
                 }
             }
         }

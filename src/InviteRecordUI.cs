@@ -15,11 +15,16 @@ public class InviteRecordUI : MonoBehaviour
     /// reuses existing children.
     /// </summary>
     private int _itemCount;
+    /// <summary>
+    /// Counts the openings; pages answered for an earlier opening are dropped.
+    /// </summary>
+    private int _loadId;
     private static readonly string _strGoldFmt = "好友总贡献：{n}金币";
 
     private void OnEnable()
     {
         _itemCount = 0;
+        _loadId++;
         LoadInviteRecord(1);
     }
 
@@ -40,7 +45,9 @@ public class InviteRecordUI : MonoBehaviour
         Debug.Log("LoadInviteRecord, page: " + page);
         JSONObject data = new JSONObject();
         data.AddField("page", page);
+        int loadId = _loadId;
         RequestUtils.Request("user/invite/history", data, res => {
+            if (loadId != _loadId) return;
             if (res != null && !res.IsNull)
             {
                 textGold.text = _strGoldFmt.Replace("{n}", "" + res["gold"].i);
@@ -57,6 +64,7 @@ public class InviteRecordUI : MonoBehaviour
             }
         }, (errCode, err) =>
         {
+            if (loadId != _loadId) return;
             RenderInviteRecordItems(null, page);
         });
     }

@@ -18,8 +18,7 @@ public class MyToggleGroup:MonoBehaviour
     }
 
     /// <summary>
-    /// Turning mt off turns every other toggle on; with more than two toggles all the rest become
-    /// on at once.
+    /// Turning mt off turns the first other toggle that is off on, so one toggle stays on.
     /// </summary>
     public void CancelToggle(MyToggle mt)
     {
@@ -28,9 +27,12 @@ public class MyToggleGroup:MonoBehaviour
             if (myToggleArray[i] != mt)
             {
                 // The checks stop recursion: a toggle already in the target state is not set
-                // again, so the setter callbacks end.
+                // again, and only one toggle is turned on, so the setter callbacks end.
                 if (myToggleArray[i].IsOn == false)
+                {
                     myToggleArray[i].IsOn = true;
+                    return;
+                }
             }
         }
     }

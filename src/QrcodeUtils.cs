@@ -91,6 +91,7 @@ public class QrcodeUtils : MonoBehaviour {
                 if (pixelColor.a >= 1) qrcodeTexture.SetPixel(logoX + x, logoY + y, pixelColor);
             }
         }
+        Destroy(logoTextureResized);
 
         // Applied once, after all SetPixel calls, so the logo reaches the GPU copy.
         qrcodeTexture.Apply();

@@ -58,6 +58,8 @@ public class RedEnvelopeUI : MonoBehaviour
     /// </summary>
     public void DoOpenRE()
     {
+        LeanTween.cancel(GameMain.GetInstance().hand);
+        GameMain.GetInstance().hand.SetActive(false);
         CloseIntactUI();
         OpenDisassembledUI();
     }
@@ -100,7 +102,7 @@ public class RedEnvelopeUI : MonoBehaviour
                 _hand.transform.position = openREBtn.transform.position;
                 _hand.transform.localPosition += new Vector3(_size.x, -_size.y);
                 playerImage.SetActive(false);
-                // setRepeat(-1) loops the pulse until CloseDisassembledUI cancels it.
+                // setRepeat(-1) loops the pulse until DoOpenRE or CloseDisassembledUI cancels it.
                 LeanTween.scale(GameMain.GetInstance().hand, Vector3.one * 1.3f, 0.5f).
                            setRepeat(-1).setOnComplete(() =>
                            {

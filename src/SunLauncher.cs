@@ -101,9 +101,9 @@ public class SunLauncher : MonoBehaviour
             return;
         }
 
-        // The remaining daily allowance must be strictly greater than this drop, so a drop that
-        // would exactly reach the cap is skipped.
-        if (_params.sunFallDayMax - _params.sunFallDayCount>num)
+        // The remaining daily allowance must cover this drop; a drop that exactly reaches the cap
+        // still falls.
+        if (_params.sunFallDayMax - _params.sunFallDayCount>=num)
         {
             _params.sunFallDayCount += num;
 

@@ -138,7 +138,7 @@ public class TaskSpecialUI : MonoBehaviour {
                     }
                 }
             }, (string error) => {
-
+                GameCtrl.GetInstance().OpenToastUI(error, "");
             });
         }
     }

@@ -84,7 +84,7 @@ public class WaterLauncher : MonoBehaviour
         } 
 
         //判断是否超出一天的
-        if (_params.water_day_capacity - _params.water_day_count > _params.water_product_speed && tempWD != null)
+        if (_params.water_day_capacity - _params.water_day_count >= _params.water_product_speed && tempWD != null)
         {
             _params.water_day_count += _params.water_product_speed;
 

@@ -92,7 +92,10 @@ public class HomeTests : GameTest
     public void CollectWaterDrop()
     {
         StartGame();
-        Player.Wait(10);
+        // one step left today: it is still produced, and the drop shows from 1000
+        ReplyWith("game/info", r => r["data"]["game"]["water_day_count"] = 99500);
+        Player.Call("GameMain.LoadTreeData");
+        Player.Wait(1);
         Assert.Null(Player.Tap("waterDrop0"));
         Player.Wait(2);
         Player.Tap("mainCanvas/CollectUI/btnRewardFree");
@@ -131,7 +134,10 @@ public class HomeTests : GameTest
     public void InterceptFallingSunshine()
     {
         StartGame();
-        Player.Wait(5);
+        // the first sunshine (10) takes the last of the day's allowance
+        ReplyWith("game/info", r => r["data"]["game"]["sun_fall_day_count"] = 190);
+        Player.Call("GameMain.LoadTreeData");
+        Player.Wait(5.5f);
         Assert.Null(Player.Tap("sunLauncher/Sunshine(Clone)"));
         Player.Wait(1);
         Player.Tap("mainCanvas/CollectUI/btnRewardAd");
@@ -283,6 +289,7 @@ public class HomeTests : GameTest
         Player.Wait(1);
         Player.Tap("mainCanvas/RedEnvelopeUI/openREBtn");
         Player.Wait(1);
+        Assert.False(GameMain.GetInstance().hand.activeInHierarchy);
         Player.Tap("mainCanvas/RedEnvelopeUI/withdrawalsNowBtn");
         Player.Wait(1);
         Assert.Single(Host("showReward"));
