@@ -18,7 +18,7 @@ public class MyToggleGroup:MonoBehaviour
     }
 
     /// <summary>
-    /// Turning mt off turns the first other toggle that is off on, so one toggle stays on.
+    /// Turning mt off turns on the first other toggle that is off, so one toggle stays on.
     /// </summary>
     public void CancelToggle(MyToggle mt)
     {

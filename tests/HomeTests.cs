@@ -92,7 +92,7 @@ public class HomeTests : GameTest
     public void CollectWaterDrop()
     {
         StartGame();
-        // one step left today: it is still produced, and the drop shows from 1000
+        // one step (500) left today: it is still produced, so the drop reaches 1000 and shows
         ReplyWith("game/info", r => r["data"]["game"]["water_day_count"] = 99500);
         Player.Call("GameMain.LoadTreeData");
         Player.Wait(1);
