@@ -115,6 +115,7 @@ public class AccelerateSunUI : MonoBehaviour
         }, error =>
         {
             Debug.LogError("error : game/fruit/accelerate/info");
+            GameCtrl.GetInstance().OpenToastUI(error);
         });
     }
 

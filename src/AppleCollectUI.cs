@@ -217,12 +217,12 @@ public class AppleCollectUI : MonoBehaviour
 
     private void OnClickSellToggle()
     {
-        ChangeToggle();
+        if (!sellToggle.IsOn) ChangeToggle();
     }
 
     private void OnClickCaskToggle()
     {
-        ChangeToggle();
+        if (!caskToggle.IsOn) ChangeToggle();
     }
 
     private void ChangeToggle()
@@ -306,6 +306,10 @@ public class AppleCollectUI : MonoBehaviour
                 // before the panel is closed.
                 _uiParams._closeHandler(AppleCollectUICloseType.sellSuccess, jo["data"]["game"],data);
                 GameCtrl.GetInstance().CloseAppleCollectUI();
+            }
+            else if (jo.HasField("msg"))
+            {
+                GameCtrl.GetInstance().OpenToastUI(jo["msg"].str, "操作失败");
             }
         }
         ,error=>

@@ -78,6 +78,7 @@ public class ContentCashHigh : MonoBehaviour
         }
         // The selected tier is read from PadCashHigh at click time.
         var cashItemInfo = objCashPad.GetComponent<PadCashHigh>().GetSelectedCashItemInfo();
+        if (cashItemInfo == null) return;
         DoCash(cashItemInfo);
     }
 

@@ -81,6 +81,7 @@ public class ContentCashLow : MonoBehaviour
         }
         var cashItemInfo = objCashPad.GetComponent<PadCashLow>().GetSelectedCashItemInfo();
         var cashData = CashDataManager.GetInstance().GetCashData();
+        if (cashData == null) return;
         // The balance is checked on the client before the request; the server's reply is still
         // handled separately.
         if (GetAmount(cashData) < cashItemInfo.money) {

@@ -20,16 +20,25 @@ public class DataManager
     }
 
     /// <summary>
-    /// Empties every static cache, including the bundle map, then forces a collection so the
-    /// dropped objects can be reclaimed.
+    /// Empties every static cache, unloading the bundles (their loaded assets stay), then forces a
+    /// collection so the dropped objects can be reclaimed. The error table is loaded again if the
+    /// singleton had loaded it.
     /// </summary>
     public static void Clear()
     {
+        foreach (AssetBundle ab in imageAsset.Values)
+        {
+            ab.Unload(false);
+        }
         imageAsset.Clear();
         LevelJoList.Clear();
         CurrentLevelJoList.Clear();
         mapJoList.Clear();
         all.Clear();
+        if (instance != null)
+        {
+            instance = new DataManager();
+        }
         System.GC.Collect();
     }
 
@@ -200,8 +209,8 @@ public class DataManager
                 break;
             }
         }
-        // An unknown code leaves index at 0, which returns column 2 of the header row.
-        return list[index][2];
+        // An unknown code leaves index at 0 and gives null.
+        return index == 0 ? null : list[index][2];
     }
 
     public static int GetLevelNumRemainder()

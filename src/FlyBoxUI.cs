@@ -125,13 +125,14 @@ public class FlyBoxUI : MonoBehaviour
         }
 
         // A boost lasts speedUpTime seconds; a frame that crosses its end splits deltaTime, e.g.
-        // 0.25 used of 0.3 with a 0.1 frame gives 0.05 up then 0.05 down.
+        // 0.25 used of 0.3 with a 0.1 frame gives 0.05 up then 0.05 down, unless the car reached
+        // the top.
         if (crtSpeedUpTime < speedUpTime)
         {
             if (crtSpeedUpTime + Time.deltaTime > speedUpTime)
             {
                 CarMoveUp(speedUpTime - crtSpeedUpTime);
-                CarMoveDown(crtSpeedUpTime + Time.deltaTime - speedUpTime);
+                if (isRunning) CarMoveDown(crtSpeedUpTime + Time.deltaTime - speedUpTime);
             }
             else {
                 CarMoveUp(Time.deltaTime);

@@ -166,9 +166,9 @@ public class GameMain : MonoBehaviour
             RefreshAllUI(data);
         }, (code, msg) =>
         {
-            // 表里没有的错误码，GetErrorData 给的是表头的 message 格，这时显示服务器的 msg
+            // 表里没有的错误码，GetErrorData 给 null，这时显示服务器的 msg
             string error = DataManager.GetErrorData(code.ToString());
-            GameCtrl.GetInstance().OpenToastUI(code == -1 || error == DataManager.all["errorData"][0][2] ? msg : error, "");
+            GameCtrl.GetInstance().OpenToastUI(code == -1 || error == null ? msg : error, "");
         });
     }
 

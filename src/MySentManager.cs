@@ -526,6 +526,7 @@ public class MySentManager : MonoBehaviour {
                 OnMessageReceive(jsonObject.ToString());
             }
         }
+		unityWeb.Dispose();
 	}
 
 	void AndroidPostRequest(string uri, JSONObject data, Action<JSONObject> cbSuccess, Action<string> cbFail)
@@ -586,6 +587,7 @@ public class MySentManager : MonoBehaviour {
 				Debug.Log("LoadImage fail，URL: " + url + ", error: " + unityWeb.error);
             }
         }
+		unityWeb.Dispose();
 	}
 	#endregion
 }

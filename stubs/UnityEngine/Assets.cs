@@ -82,7 +82,10 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    public class AssetBundle : Object { }
+    public class AssetBundle : Object
+    {
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
 
     public static class Resources
     {

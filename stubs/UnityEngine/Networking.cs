@@ -94,6 +94,8 @@ namespace UnityEngine.Networking
             }
             done = true;
         }
+
+        public void Dispose() { uploadHandler = null; downloadHandler = null; }
     }
 }
 
