@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-/// <summary>Jobs 18-23: the tabs, the task list, claims, going to a task, the sign-in and the special task.</summary>
+/// <summary>The tabs, the task list, claims, going to a task, the sign-in and the special task.</summary>
 public class TaskTests : GameTest
 {
     const string Task = "mainCanvas/MainUIGroup/TaskUI/";

@@ -2,7 +2,7 @@ using System;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 24-31: the withdraw page, both histories, settings, agreement, cancel account and login.</summary>
+/// <summary>The withdraw page, both histories, settings, agreement, cancel account and login.</summary>
 public class WithdrawTests : GameTest
 {
     const string Page = "mainCanvas/MainUIGroup/WithdrawUI/";
