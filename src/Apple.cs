@@ -53,7 +53,7 @@ public class Apple : Fruit
             {
                 // While growing, a click only flashes the countdown bar. A stopped apple ignores
                 // clicks.
-                if ((int)GROW_STATE < (int)GrowState.RIPE)
+                if (GROW_STATE < GrowState.RIPE)
                 {
                     ShowTimeBar();
 
@@ -250,7 +250,7 @@ public class Apple : Fruit
              timeBar.progressBar.value = v;
              if(s == 0f)//时间到
              {
-                 if((int)GROW_STATE < (int)GrowState.RIPE)
+                 if(GROW_STATE < GrowState.RIPE)
                 {
                     GrowChangeState();//该等级苹果成熟
                     RefreshTimeBar();
@@ -283,7 +283,7 @@ public class Apple : Fruit
 
     private void ShowTimeBar()
     {
-        if ((int)GROW_STATE < (int)GrowState.RIPE)
+        if (GROW_STATE < GrowState.RIPE)
         {
             LeanTween.cancel(timeBar.gameObject);
             OpenTimeBar();
@@ -365,15 +365,15 @@ public class Apple : Fruit
     {
         // Does nothing once RIPE, so extra timer callbacks cannot push the stage past the last
         // value.
-        if ((int)GROW_STATE < (int)GrowState.RIPE)//苹果 成长到第四状态时候，开始计时成熟 周期，第五阶段标识成熟
+        if (GROW_STATE < GrowState.RIPE)//苹果 成长到第四状态时候，开始计时成熟 周期，第五阶段标识成熟
         {
             EffectsManager.GetInstance().PlayAppleChangeEffect(transform, () =>
             {
 
             });
-            if ((int)GROW_STATE < (int)GrowState.RIPE)
+            if (GROW_STATE < GrowState.RIPE)
             {
-                GROW_STATE = (GrowState)((int)GROW_STATE + 1);
+                GROW_STATE = GROW_STATE + 1;
                 AudioCtrl.GetInstance().PlayAppleLevelupAudio();
             }
             ChangeState(GROW_STATE);
@@ -383,7 +383,7 @@ public class Apple : Fruit
     public void ChangeState(GrowState gs)
     {
         gameObject.SetActive(true);
-        if ((int)gs < (int)GrowState.RIPE)
+        if (gs < GrowState.RIPE)
         {
             // The end of this stage equals the durations of the earlier stages plus this stage's
             // own duration.

@@ -44,7 +44,7 @@ public class CashDataManager
             if (_cashData != null && !_cashData.IsNull) {
                 // Emitting UPDATE_USER_COIN also calls OnUpdateUserCoin here, which writes the
                 // same gold value back.
-                EventBus.GetInstance().Emit(EventDef.UPDATE_USER_COIN, (long)_cashData["gold"].i);
+                EventBus.GetInstance().Emit(EventDef.UPDATE_USER_COIN, _cashData["gold"].i);
             }
             // Sent even when the response is null, so listeners must allow a null or null-valued
             // object.

@@ -15,7 +15,7 @@ public class CashRecordItem : MonoBehaviour
     public void Init(JSONObject itemData)
     {
         // The server sends Unix time; the year is left out of the display.
-        textRecordTime.text = Constant.Unix2Str((long)itemData["time"].i, "MM/dd HH:mm:ss");
+        textRecordTime.text = Constant.Unix2Str(itemData["time"].i, "MM/dd HH:mm:ss");
         // Amount is floored to two decimals, so 1.239 shows as 1.23元.
         textRecordNum.text = $"{Constant.ToFixedFloor(itemData["amount"].f, 2)}元";
         textRecordStatus.text = itemData["desc"].str;

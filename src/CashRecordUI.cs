@@ -105,7 +105,7 @@ public class CashRecordUI : MonoBehaviour
         }
         // 赋值
         for (var i = 0; i < items.Count; i++) {
-            InitRow(svRecordList.content.transform.GetChild((int)(_itemCount+i)), items[i]);
+            InitRow(svRecordList.content.transform.GetChild(_itemCount+i), items[i]);
         }
         _itemCount += items.Count;
 

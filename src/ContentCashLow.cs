@@ -46,9 +46,9 @@ public class ContentCashLow : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         textCashDesc.text = jo["desc"].str.Replace("\\n", "\n");
-        EventBus.GetInstance().Emit(EventDef.RENDER_USER_COIN, (long)jo["gold"].i);
+        EventBus.GetInstance().Emit(EventDef.RENDER_USER_COIN, jo["gold"].i);
         EventBus.GetInstance().Emit(EventDef.RENDER_USER_MONEY, GetAmount(jo));
-        EventBus.GetInstance().Emit(EventDef.RENDER_MONEY_EXCHANGE_RATE, (long)jo["exchange_rate"].i);
+        EventBus.GetInstance().Emit(EventDef.RENDER_MONEY_EXCHANGE_RATE, jo["exchange_rate"].i);
         EventBus.GetInstance().Emit(EventDef.RENDER_CASH_PAD, jo);
 
         OnReLayoutSV(null);

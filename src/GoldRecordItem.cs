@@ -14,7 +14,7 @@ public class GoldRecordItem : MonoBehaviour
 
     public void Init(JSONObject itemData)
     {
-        textCoinTime.text = Constant.Unix2Str((long)itemData["time"].i, "MM/dd HH:mm:ss");
+        textCoinTime.text = Constant.Unix2Str(itemData["time"].i, "MM/dd HH:mm:ss");
         var name = itemData["name"].str;
         // Names longer than 10 characters are cut to 9 characters plus "...", so the row stays
         // within 12 characters.

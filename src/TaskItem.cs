@@ -91,7 +91,7 @@ public class TaskItem : MonoBehaviour {
         imgIcon.SetNativeSize();
         if (rewardName == "water") {
             // Water is formatted through WaterNumFormat; other rewards print as plain integers.
-            textNum.text = "x" + Constant.WaterNumFormat((decimal)rewardJson[rewardName].i);
+            textNum.text = "x" + Constant.WaterNumFormat(rewardJson[rewardName].i);
         } else {
             textNum.text = "x" + (int)rewardJson[rewardName].i;
         }

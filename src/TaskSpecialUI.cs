@@ -24,7 +24,7 @@ public class TaskSpecialUI : MonoBehaviour {
         string key = GetRewardKey(rewardJson);
         string numValue;
         if (key == "water") {
-            numValue = Constant.WaterNumFormat((decimal)rewardJson[key].ToInt());
+            numValue = Constant.WaterNumFormat(rewardJson[key].ToInt());
         } else {
             numValue = rewardJson[key].ToInt() + "";
         }
