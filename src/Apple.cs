@@ -338,9 +338,9 @@ public class Apple : Fruit
     /// </summary>
     public void RipeNow()
     {
-        // Jumps growTime to the start of stage index 4. SetData then derives the stage from the
+        // Jumps growTime to the start of the RIPE stage. SetData then derives the stage from the
         // new time.
-        decimal s = (decimal)(GetBeforeSumTime(4) - growTime);
+        decimal s = (decimal)(GetBeforeSumTime((int)GrowState.RIPE) - growTime);
         AddGrowTime(s);
     }
 
