@@ -251,7 +251,7 @@ public class AccelerateSunUI : MonoBehaviour
     {
         // The click-interval component is switched off along with interactivity so a greyed button
         // does not react.
-        btn.GetComponent<ButtonClickInterval>().enabled = false;;
+        btn.GetComponent<ButtonClickInterval>().enabled = false;
         btn.interactable = false;
         btn.GetComponent<Image>().sprite = btnGreyBGS;
         btn.GetComponent<Image>().SetNativeSize();

@@ -234,7 +234,7 @@ public class AppleCollectUI : MonoBehaviour
         else
         {
             // Flips the basket toggle; the toggle group decides which of sell or store is active.
-            caskToggle.IsOn = caskToggle.IsOn ? false : true; ;
+            caskToggle.IsOn = !caskToggle.IsOn;
         }
     }
 

@@ -44,8 +44,7 @@ public class BigSunshine : MonoBehaviour
             HelpUI.GetInstance().CloseALL();
             HelpUI.GetInstance().OpenShieldBg();
             gameObject.SetActive(false);
-            float num = SunNum;
-            EffectsManager.GetInstance().MoveToAccelerateSunBtn(transform.localScale, transform.position, num, () =>
+            EffectsManager.GetInstance().MoveToAccelerateSunBtn(transform.localScale, transform.position, SunNum, () =>
             {
                 Clear();
                 HelpUI.GetInstance().CloseShieldBg();

@@ -111,10 +111,9 @@ public class DataManager
     /// <param name="fileName"></param>
     public static void LoadString(string str, string fileName)
     {
-        List<List<string>> li;
         // Loading again under the same name replaces the earlier table instead of throwing on a
         // duplicate key.
-        if (all.TryGetValue(fileName, out li))
+        if (all.TryGetValue(fileName, out _))
         {
             all.Remove(fileName);
         }
@@ -132,7 +131,7 @@ public class DataManager
             }
             string[] fils = rows[a].Split('\t');
 
-            List<string> collums = new List<string>(); ;
+            List<string> collums = new List<string>();
             for (int j = 0; j < fils.Length; j++)
             {
                 collums.Add(fils[j]);
@@ -176,14 +175,9 @@ public class DataManager
 
     public static bool GetList(string key, out List<List<string>> outlist)
     {
-        bool flag = false;
         // The lookup key is the table name plus the current language suffix, for example "tips" +
         // "en".
-        if (all.TryGetValue(key + Global.GetLanguage(), out outlist))
-        {
-            flag = true;
-        }
-        return flag;
+        return all.TryGetValue(key + Global.GetLanguage(), out outlist);
     }
     public static string GetErrorData(string code)
     {

@@ -150,11 +150,7 @@ public class FruitMarketUI : MonoBehaviour
 
     private void RefreshUIData(JSONObject jo)
     {
-        FruitMarketUIParams _params = GetParamsInstance();
-        // This local hides the static field; the parsed data reaches the static field only because
-        // Init assigns it.
-        _params = JsonUtility.FromJson<FruitMarketUIParams>(jo.ToString());
-        Init(_params);
+        Init(JsonUtility.FromJson<FruitMarketUIParams>(jo.ToString()));
     }
 
     private void OnClickSellAllBtn()

@@ -901,11 +901,7 @@ public class GameCtrl : MonoBehaviour
         {
             jo = jo["data"];
 
-            FruitMarketUI.FruitMarketUIParams _p = FruitMarketUI.GetParamsInstance();
-
-            // This replaces the instance fetched on the line above, so that one is never passed to
-            // Init.
-            _p = JsonUtility.FromJson<FruitMarketUI.FruitMarketUIParams>(jo.ToString());
+            FruitMarketUI.FruitMarketUIParams _p = JsonUtility.FromJson<FruitMarketUI.FruitMarketUIParams>(jo.ToString());
 
 
             fruitMarketUI.GetComponent<FruitMarketUI>().Init(_p);
@@ -1080,8 +1076,7 @@ public class GameCtrl : MonoBehaviour
         /// </summary>
         public static void InvokeKeyAndRemove(string key, string data = null)
         {
-            // This new object is discarded; TryGetValue always overwrites h.
-            Handlers h = new Handlers();
+            Handlers h;
             if (eventDictionary.TryGetValue(key, out h))
             {
                 h.Invoke(data);
@@ -1096,7 +1091,7 @@ public class GameCtrl : MonoBehaviour
         /// </summary>
         public static void InvokeKey(string key, string data = null)
         {
-            Handlers h = new Handlers();
+            Handlers h;
             if (eventDictionary.TryGetValue(key, out h))
             {
                 h.Invoke(data);

@@ -303,7 +303,7 @@ public class HelpUI : MonoBehaviour
                     Vector3 v1 = target1.transform.TransformPoint(Vector3.right * t1W * .5f + Vector3.down * t1H * .5f);
                     hand.transform.position = v1;
                     // Resets the x-flip left over from step 4.
-                    hand.transform.localScale = Vector3.one; ;
+                    hand.transform.localScale = Vector3.one;
                     LeanTween.scale(hand, hand.transform.localScale * 1.2f, 1.7f).setRepeat(-1);
                     GameCtrl.GetInstance().guideMask.SetActive(true);
                     GameCtrl.GetInstance().guideMask.GetComponent<Guide>().ShowHelp(6, target1.GetComponent<Image>());
@@ -334,7 +334,7 @@ public class HelpUI : MonoBehaviour
                         // reward button.
                         Vector3 v1 = target1.transform.TransformPoint(Vector3.right * t1W * .5f + Vector3.down * t1H * .8f);
                         hand.transform.position = v1;
-                        hand.transform.localScale = Vector3.one; ;
+                        hand.transform.localScale = Vector3.one;
                         LeanTween.scale(hand, hand.transform.localScale * 1.2f, 1.7f).setRepeat(-1);
                         GameCtrl.GetInstance().guideMask.GetComponent<Guide>().ShowHelp(7, target1.GetComponent<Image>());
                         GameCtrl.GetInstance().guideMask.SetActive(true);

@@ -113,10 +113,9 @@ public class MySentManager : MonoBehaviour {
 
 	public string AddMessageHandler(Action<JSONObject> cbSuccess = null, Action<string> cbFail = null, bool autoRemove = true) {
 		string key = Constant.GetEventKay();
-		var hanlder = new Handler(cbSuccess, cbFail, autoRemove);
 		// Dictionary.Add throws on a duplicate, so Constant.GetEventKay must return a key not
 		// already registered.
-		_eventDictionary.Add(key, hanlder);
+		_eventDictionary.Add(key, new Handler(cbSuccess, cbFail, autoRemove));
 		return key;
 	}
 	#endregion

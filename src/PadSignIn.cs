@@ -74,7 +74,6 @@ public class PadSignIn : MonoBehaviour {
     }
 
     private void ToSignIn(JSONObject signInInfo) {
-        var pos = signInInfo["pos"].str;
         RequestUtils.GetRewardType(signInInfo["pos"].str, (conf) => {
             GameCtrl.GetInstance().OpenReceiveUI(conf, "signIn");
         });

@@ -32,9 +32,7 @@ public class QrcodeUtils : MonoBehaviour {
             Options = options
         };
 
-        var pixels = writer.Write(str);
-
-        return pixels;
+        return writer.Write(str);
     }
 
     public static Texture2D MakeQrcodeTexture(string str, int width, int height, int margin = 1, int errorCorrectionLevel = 0) {

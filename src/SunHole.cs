@@ -103,8 +103,7 @@ public class SunHole : MonoBehaviour
     /// </summary>
     public decimal GetConsumeSun()
     { 
-        decimal sum = (decimal)(GameMain.GetInstance().GetGrassCount() * _params.grass_sun_consume_speed);
-        return sum;
+        return (decimal)(GameMain.GetInstance().GetGrassCount() * _params.grass_sun_consume_speed);
     }
     /// <summary>
     /// 设置阳光池数量

@@ -80,9 +80,8 @@ public class WaterHole : MonoBehaviour
 
     public decimal GetConsumeWater()
     {
-        decimal sum = (decimal)(GameMain.GetInstance().GetImmatureAppleNum() * _params.fruit_water_consume_speed
+        return (decimal)(GameMain.GetInstance().GetImmatureAppleNum() * _params.fruit_water_consume_speed
            + GameMain.GetInstance().GetGrassCount() * _params.grass_water_consume_speed);
-        return sum;
     }
 
     //显示水池提示

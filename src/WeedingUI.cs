@@ -67,8 +67,7 @@ public class WeedingUI : MonoBehaviour
     /// </summary>
     private GameObject GetCanCutGrassItem()
     {
-        var grassItems = _grassItems;
-        foreach (GameObject i in grassItems) {
+        foreach (GameObject i in _grassItems) {
             GrassItem.GrassInfo grassInfo = i.GetComponent<GrassItem>().GetGrassInfo();
             // Plots whose info was cleared by OnDisable count as not ready.
             if (grassInfo != null && grassInfo.coutdown <= 0) {
