@@ -29,7 +29,7 @@ public class ClockInCashItem : MonoBehaviour, ICashItem
         textMoney.text = Constant.ToFixedFloor(info.money, 2) + "元";
 
         if (info.disabled) {
-            ToDisbale();
+            ToDisabled();
         } else {
             ToNormal();
         }
@@ -95,7 +95,7 @@ public class ClockInCashItem : MonoBehaviour, ICashItem
         imgBgNormal.gameObject.SetActive(true);
     }
 
-    private void ToDisbale()
+    private void ToDisabled()
     {
         textMoney.color = colorDisabledMoney;
         imgBgDisabled.gameObject.SetActive(true);

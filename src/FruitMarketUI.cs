@@ -241,7 +241,7 @@ public class FruitMarketUI : MonoBehaviour
         int itemNum = 0;
         // Counts hidden entries (prices that are not numbers); all of them share a single
         // show-button item.
-        int ppTimeLength = 0;
+        int priceHideNum = 0;
         for (int i = 0; i < _params.price_items.Length; i++)
         {
             if (Constant.IsNumber(_params.price_items[i].price))
@@ -250,10 +250,10 @@ public class FruitMarketUI : MonoBehaviour
             }
             else
             {
-                ppTimeLength++;
+                priceHideNum++;
             }
         }
-        if (ppTimeLength > 0)
+        if (priceHideNum > 0)
         {
             itemNum++;
         }
@@ -275,7 +275,7 @@ public class FruitMarketUI : MonoBehaviour
             }
         }
 
-        string frestItemName = null;
+        string firstItemName = null;
         Debug.Log(" itemNum " + itemNum);
         Debug.Log(" pricelArray.childCount " + pricelArray.childCount);
         for (int i = 0; i < _params.price_items.Length; i++)
@@ -297,20 +297,20 @@ public class FruitMarketUI : MonoBehaviour
             }
             else
             {
-                if (frestItemName != null)
+                if (firstItemName != null)
                 {
-                    frestItemName += " /";
+                    firstItemName += " /";
                 }
                 // Hidden hours join into one label, for example "13时 /14时".
-                frestItemName += sub_item.time + "时";
-                Debug.Log("  frestItemName " + frestItemName);
+                firstItemName += sub_item.time + "时";
+                Debug.Log("  firstItemName " + firstItemName);
             }
         }
-        if (ppTimeLength > 0)
+        if (priceHideNum > 0)
         {
             PriceItem.Params btnParams = new PriceItem.Params();
             btnParams.itemMode = PriceItem.ItemMode.ShowBtn;
-            btnParams.timeName = frestItemName;
+            btnParams.timeName = firstItemName;
             pricelArray.GetChild(0).GetComponent<PriceItem>().Init(btnParams);
         }
     }

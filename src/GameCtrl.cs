@@ -142,7 +142,7 @@ public class GameCtrl : MonoBehaviour
     /// <summary>
     /// 弹出的警告窗
     /// </summary>
-    private GameObject laseToastUI;
+    private GameObject lastToastUI;
     #endregion
 
     #region 公有方法
@@ -1022,17 +1022,17 @@ public class GameCtrl : MonoBehaviour
     /// </summary>
     public void OpenToastUI(string msg, string title = "")
     {
-        if (laseToastUI != null)
+        if (lastToastUI != null)
         {
-            GameObject.DestroyImmediate(laseToastUI);
+            GameObject.DestroyImmediate(lastToastUI);
         }
-        laseToastUI = UnityEngine.Object.Instantiate(toastUIPrf, GameMain.GetInstance().mainCanvas.transform);
-        laseToastUI.GetComponent<ToastUI>().Init(msg, title);
+        lastToastUI = UnityEngine.Object.Instantiate(toastUIPrf, GameMain.GetInstance().mainCanvas.transform);
+        lastToastUI.GetComponent<ToastUI>().Init(msg, title);
     }
 
     /// <summary>
     /// Toasts destroy themselves through this; obj is the instance that was passed in, which may
-    /// already differ from laseToastUI.
+    /// already differ from lastToastUI.
     /// </summary>
     public void CloseToastUI(GameObject obj)
     {

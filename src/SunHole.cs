@@ -118,13 +118,13 @@ public class SunHole : MonoBehaviour
     /// </summary>
     public decimal GetSunRemainingUseTime()
     {
-        decimal time = GetConsumeSun();
+        decimal consume_num = GetConsumeSun();
 
-        if (time != 0)
+        if (consume_num != 0)
         {
             // Seconds left equal the pool divided by consumption per tick, times the interval,
             // e.g. pool 100, 5 per 60 s tick gives 1200.
-            return _params.sun_pool * ((decimal)_params.sun_consume_interval / time);
+            return _params.sun_pool * ((decimal)_params.sun_consume_interval / consume_num);
         }
           
         return 0;

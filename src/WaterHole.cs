@@ -140,11 +140,11 @@ public class WaterHole : MonoBehaviour
     /// </summary>
     public decimal GetWaterRemainingUseTime()
     {  
-        decimal time = GetConsumeWater();
+        decimal consume_num = GetConsumeWater();
 
-        if (time != 0)
+        if (consume_num != 0)
         {
-            return _params.water_pool * ((decimal)_params.water_consume_interval / time);
+            return _params.water_pool * ((decimal)_params.water_consume_interval / consume_num);
         }
 
          
