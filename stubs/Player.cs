@@ -25,12 +25,12 @@ public static class Player
     /// </summary>
     static readonly Dictionary<string, string> scene = new Dictionary<string, string>
     {
-        ["mainCanvas/MainUIGroup/WithdrawUI"] = "CashUI",                // GameCtrl.cs:218 the my-info page
+        ["mainCanvas/MainUIGroup/WithdrawUI"] = "CashUI",                // GameCtrl.cs:212 the my-info page
         ["CashUI.objCashLow"] = "ContentCashLow",                         // ContentCashLow.cs: the coin tier page
         ["CashUI.objCashHigh"] = "ContentCashHigh",                       // ContentCashHigh.cs: the check-in tier page
-        ["CashRecordUI.prefabRecordItem"] = "CashRecordItem",             // CashRecordUI.cs:82
-        ["GoldRecordUI.prefabRecordItem"] = "GoldRecordItem",             // GoldRecordUI.cs:21
-        ["InviteRecordUI.prefabRecordItem"] = "InviteRecordItem",         // InviteRecordUI.cs:88
+        ["CashRecordUI.prefabRecordItem"] = "CashRecordItem",             // CashRecordUI.cs:46
+        ["GoldRecordUI.prefabRecordItem"] = "GoldRecordItem",             // GoldRecordUI.cs:20
+        ["InviteRecordUI.prefabRecordItem"] = "InviteRecordItem",         // InviteRecordUI.cs:98
         ["PadSignIn.objSignInList"] = "7 SignInItem",                     // PadSignIn.cs:17 a week of slots
         ["DetailsPad.objFrendsInfoPad"] = "6 FrendsInfo",                 // DetailsPad.cs:26 friend slots
         ["NOS.objLeftTrees"] = "16",                                      // NOS.cs:99 treeCount children
@@ -38,13 +38,13 @@ public static class Player
         ["MyToggleGroup.myToggleArray"] = "2",                            // MyToggleGroup.cs: a two-way switch
         ["AppleCollectUI.sellToggle"] = "=toggleGroup.myToggleArray.0",   // AppleCollectUI.cs:191 the group's toggles
         ["AppleCollectUI.caskToggle"] = "=toggleGroup.myToggleArray.1",   // AppleCollectUI.cs:196
-        ["AccelerateSunUI.ripeNowPalyerImage"] = "=ripeNowBtn.playImage",  // AccelerateSunUI.cs:282 the play icon is the button's child
-        ["ToastUI.toast"] = "=gameObject",                                // ToastUI.cs:65 the toast closes itself
+        ["AccelerateSunUI.ripeNowPalyerImage"] = "=ripeNowBtn.playImage",  // AccelerateSunUI.cs:283 the play icon is the button's child
+        ["ToastUI.toast"] = "=gameObject",                                // ToastUI.cs:61 the toast closes itself
         ["ContentCashLow.objCashPad"] = "PadCashLow",                     // ContentCashLow.cs:82 the coin tiers
-        ["ContentCashHigh.objCashPad"] = "PadCashHigh",                   // ContentCashHigh.cs:81 the check-in tiers
+        ["ContentCashHigh.objCashPad"] = "PadCashHigh",                   // ContentCashHigh.cs:80 the check-in tiers
         ["ContentCashLow.objUserInfoPad"] = "PadUserInfo",                // ContentCashLow.cs:49-51 the coins, cash and rate
-        ["ContentCashHigh.objUserInfoPad"] = "PadUserInfo",               // ContentCashHigh.cs:57 the cash
-        ["ContentCashHigh.objClockInPad"] = "PadClockIn",                 // ContentCashHigh.cs:58 the check-in days
+        ["ContentCashHigh.objUserInfoPad"] = "PadUserInfo",               // ContentCashHigh.cs:56 the cash
+        ["ContentCashHigh.objClockInPad"] = "PadClockIn",                 // ContentCashHigh.cs:57 the check-in days
         ["TabHead.btnTabs"] = "2",                                        // DetailsPad.cs:78-86 two friend levels
     };
 
