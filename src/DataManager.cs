@@ -113,7 +113,7 @@ public class DataManager
     {
         // Loading again under the same name replaces the earlier table instead of throwing on a
         // duplicate key.
-        if (all.TryGetValue(fileName, out _))
+        if (all.ContainsKey(fileName))
         {
             all.Remove(fileName);
         }

@@ -48,15 +48,6 @@ public class FruitMarketUI : MonoBehaviour
     /// </summary>
     private static FruitMarketUIParams _params;
 
-    public static FruitMarketUIParams GetParamsInstance()
-    {
-        if (_params == null)
-        {
-            _params = new FruitMarketUIParams();
-        }
-        return _params;
-    }
-
     void Start()
     {
         sellAllBtn.onClick.AddListener(() => OnClickSellAllBtn());

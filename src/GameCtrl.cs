@@ -901,10 +901,7 @@ public class GameCtrl : MonoBehaviour
         {
             jo = jo["data"];
 
-            FruitMarketUI.FruitMarketUIParams _p = JsonUtility.FromJson<FruitMarketUI.FruitMarketUIParams>(jo.ToString());
-
-
-            fruitMarketUI.GetComponent<FruitMarketUI>().Init(_p);
+            fruitMarketUI.GetComponent<FruitMarketUI>().Init(JsonUtility.FromJson<FruitMarketUI.FruitMarketUIParams>(jo.ToString()));
             fruitMarketUI.SetActive(true);
         }, error =>
         {
